@@ -321,7 +321,7 @@ namespace SyveTia.Publish.Adapters.Helper {
 
       try {
         var documentPath = (string)attributes[ "path" ];
-        var documentPathWithoutWifExtension = documentPath.Substring( 0, documentPath.Length - 3 );
+        var documentPathWithoutWifExtension = documentPath.Substring( 0, documentPath.Length - 4 );
 
         var mapInfo = LookupScriptMapInfo( documentPathWithoutWifExtension );
         if( mapInfo == null ) {
@@ -478,6 +478,11 @@ namespace SyveTia.Publish.Adapters.Helper {
           success = Convert.ToBoolean( helperResult["result"] );
         }
 
+        if( helperResult["params"] != null && helperResult["params"]["filesList"] != null ) {
+          foreach( var file in helperResult["params"]["filesList"] ) {
+            filesList.Add( (string)file );
+          }
+        }
       } catch( OutOfMemoryException ) {
         throw;
       } catch( Exception exception ) {
@@ -749,7 +754,7 @@ namespace SyveTia.Publish.Adapters.Helper {
     private HelperMapInfo LookupScriptMapInfo( string path ) {
       var workingPath = path;
       if( workingPath.EndsWith( "wif" ) ) {
-        workingPath = workingPath.Substring( 0, workingPath.Length - "wif".Length );
+        workingPath = workingPath.Substring( 0, workingPath.Length - ".wif".Length );
       }
 
       return mHelperMap.Find( System.IO.Path.GetExtension( workingPath ) );

@@ -25,7 +25,7 @@ namespace SyveTia.Publish.Adapters.Helper
             }
             lProcess.StartInfo.WorkingDirectory = scriptMapInfo.Directory;
 
-            Exec.SetProcessStartInfo(lProcess.StartInfo);
+            Common.Xsl.Extension.Exec.SetProcessStartInfo(lProcess.StartInfo);
 
             lProcess.Start();
             lProcess.StandardInput.Write(message);

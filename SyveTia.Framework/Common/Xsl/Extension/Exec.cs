@@ -1,3 +1,5 @@
+using System.Diagnostics;
+
 namespace SyveTia.Common.Xsl.Extension
 {
     /// <summary>
@@ -12,6 +14,19 @@ namespace SyveTia.Common.Xsl.Extension
         /// <param name="timeoutInSeconds">How long a program may run</param>
         public Exec(IProgress progress, string workingDirectoryPath, long timeoutInSeconds)
         {
+        }
+
+        /// <summary>
+        /// Sets up a helper program's start: no shell, no window, its standard input, output and
+        /// error redirected to the caller.
+        /// </summary>
+        public static void SetProcessStartInfo(ProcessStartInfo startInfo)
+        {
+            startInfo.UseShellExecute = false;
+            startInfo.CreateNoWindow = true;
+            startInfo.RedirectStandardInput = true;
+            startInfo.RedirectStandardOutput = true;
+            startInfo.RedirectStandardError = true;
         }
     }
 }

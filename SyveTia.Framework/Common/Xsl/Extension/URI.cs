@@ -1,3 +1,4 @@
+using System;
 using SyveTia.Common.Xml.Resolver;
 
 namespace SyveTia.Common.Xsl.Extension
@@ -14,6 +15,15 @@ namespace SyveTia.Common.Xsl.Extension
         public URI(ExtendedUrlResolver resolver)
         {
             mResolver = resolver;
+        }
+
+        /// <summary>
+        /// The local path that the resolver maps the URI string to, or null.
+        /// </summary>
+        public string AsFilePath(string uriString)
+        {
+            Uri mapped = mResolver.ResolveAbsoluteUri(uriString);
+            return mapped != null ? mapped.LocalPath : null;
         }
     }
 }
