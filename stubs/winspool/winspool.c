@@ -61,14 +61,10 @@ static int exists(const char *path)
     return path && *path && stat(path, &st) == 0;
 }
 
-/* A driver file named by DRIVER_INFO_3: a full path, or a name in the driver folder. */
+/* A driver file that DRIVER_INFO_3 names, where it names one, is there. */
 static int driver_file_exists(const char *file)
 {
-    char path[4096];
-    if (!file || !*file || file[0] == '/')
-        return !file || !*file || exists(file);
-    spool_path(path, sizeof path, "driver", file);
-    return exists(path);
+    return !file || !*file || exists(file);
 }
 
 static int fail(int error)
