@@ -72,6 +72,19 @@ namespace SyveTia.Tests
         }
 
         [Fact]
+        public void HelpersWholeAnswerIsReadAndItsFalseResultKept()
+        {
+            string document = mFixture.Document("notes.chunked", "notes");
+            IDictionary[] found = Enumerable.Range(0, 9).Select(index => (IDictionary)new Hashtable()).ToArray();
+
+            var call = System.Threading.Tasks.Task.Run(() => mAdapter.GetDocumentComponents(mProgress, new ArrayList { document }, found[0], found[1], found[2], found[3], found[4], found[5], found[6], found[7], found[8], new ArrayList()));
+
+            Assert.True(call.Wait(TimeSpan.FromSeconds(60)), "the helper's run did not end");
+            Assert.False(call.Result);
+            Assert.Equal(new[] { "Body" }, found[3].Keys.Cast<string>());
+        }
+
+        [Fact]
         public void BookListsItsDocumentsAndTopicIsNoBook()
         {
             string book = mFixture.Document("book.md", "- [Guide](guide.md)\n- [Setup](setup.md)\n");

@@ -235,7 +235,7 @@ namespace SyveTia.Publish.Adapters.Helper {
               }
             }
           } finally {
-            if( LongPathIO.FileExists( debugOutputPath ) ) {
+            if( !smDebugXmlAdapter && LongPathIO.FileExists( debugOutputPath ) ) {
               LongPathIO.DeleteFile( debugOutputPath );
             }
           }
@@ -368,6 +368,8 @@ namespace SyveTia.Publish.Adapters.Helper {
               Log.User.Info( $"With arguments: {startInfo.Arguments}" );
               process.Start();
               process.WaitForExit();
+              process.Dispose();
+              LongPathIO.DeleteFile( tmpConfigFile );
             } else {
               Log.User.Warn( $"Image not found. Skipping postscript generation for: {image}" );
             }
@@ -580,7 +582,6 @@ namespace SyveTia.Publish.Adapters.Helper {
         if( helperResult["result"] != null ) {
           success = Convert.ToBoolean( helperResult["result"] );
         }
-        success = true;
       } catch( OutOfMemoryException ) {
         throw;
       } catch( Exception exception ) {
@@ -686,13 +687,14 @@ namespace SyveTia.Publish.Adapters.Helper {
           uri = new Uri( uriString + "/dummy.component" );
           foreach( var pathComponent in pathComponents ) {
             uri = new Uri( uri, pathComponent );
-            var path = mScriptEntryResolver.ResolveAbsoluteUri( uri.ToString() );
-            if( path != null ) {
-              var localFilePath = path.LocalPath;
-              if( ( LongPathIO.FileExists( localFilePath ) ) || ( LongPathIO.DirectoryExists( localFilePath ) ) ) {
-                paths.Add( localFilePath );
-              }
-            }
+          }
+        }
+
+        var path = mScriptEntryResolver.ResolveAbsoluteUri( uri.ToString() );
+        if( path != null ) {
+          var localFilePath = path.LocalPath;
+          if( ( LongPathIO.FileExists( localFilePath ) ) || ( LongPathIO.DirectoryExists( localFilePath ) ) ) {
+            paths.Add( localFilePath );
           }
         }
       }

@@ -30,18 +30,23 @@ namespace SyveTia.Publish.Adapters.Helper
             lProcess.Start();
             lProcess.StandardInput.Write(message);
             lProcess.StandardInput.Close();
+            // Standard error is drained beside standard output, so that neither pipe fills and stalls the helper
+            System.Threading.Tasks.Task<string> lErrors = lProcess.StandardError.ReadToEndAsync();
             List<string> lLines = new List<string>();
-            while (lProcess.StandardOutput.Peek() > -1)
+            string lLine;
+            while ((lLine = lProcess.StandardOutput.ReadLine()) != null)
             {
-                lLines.Add(lProcess.StandardOutput.ReadLine());
+                lLines.Add(lLine);
             }
 
-            while (lProcess.StandardError.Peek() > -1)
+            StringReader lErrorReader = new StringReader(lErrors.Result);
+            while (lErrorReader.Peek() > -1)
             {
-                Log.User.Warn(lProcess.StandardError.ReadLine());
+                Log.User.Warn(lErrorReader.ReadLine());
             }
 
             lProcess.WaitForExit();
+            lProcess.Dispose();
 
             string lAllRead = String.Join(String.Empty, lLines.ToArray());
 

@@ -69,7 +69,9 @@ namespace SyveTia.Publish.Adapters.Helper
                     {
                         try
                         {
-                            _PublicToSystem.Add(lFormalPublicId, new Uri(lSystemLiteral));
+                            // The first entry of a public id is the one used
+                            if (!_PublicToSystem.ContainsKey(lFormalPublicId))
+                                _PublicToSystem.Add(lFormalPublicId, new Uri(lSystemLiteral));
                         }
                         catch (UriFormatException) { }
                     }
