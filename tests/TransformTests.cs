@@ -23,11 +23,13 @@ namespace SyveTia.Tests
         [Fact]
         public void TransformWritesOutputWithDocumentParameters()
         {
+            Write("items.xsl", "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'><xsl:variable name='items' select='count(//item)'/></xsl:stylesheet>");
             string xsl = Write("t.xsl", @"<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'>
+  <xsl:import href='items.xsl'/>
   <xsl:param name='ParameterDocumentPath'/>
   <xsl:param name='ParameterOriginalDocumentPath'/>
   <xsl:template match='/'>
-    <out items='{count(//item)}' document='{$ParameterDocumentPath}' original='{$ParameterOriginalDocumentPath}'/>
+    <out items='{$items}' document='{$ParameterDocumentPath}' original='{$ParameterOriginalDocumentPath}'/>
   </xsl:template>
 </xsl:stylesheet>");
             string xml = Write("in.xml", "<list><item/><item/></list>");

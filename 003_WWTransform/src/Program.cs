@@ -129,7 +129,7 @@ namespace WWTransform
                 try
                 {
                     // Load transform and apply to input
-                    xform.Load(transformpath, settings, null);
+                    xform.Load(transformpath, settings, resolver);
                     xform.Transform(xmlreader, xArg, writer);
                 }
                 catch (Exception e)
