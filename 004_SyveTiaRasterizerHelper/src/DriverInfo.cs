@@ -171,7 +171,7 @@ namespace SyveTia.RasterizerHelper
 
         #region driver info structure
 
-        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto, Pack = 4)]
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
         internal struct DRIVER_INFO_3
         {
             public UInt32 cVersion;

@@ -27,7 +27,7 @@ namespace SyveTia.RasterizerHelper
         /// Create new installable printer driver
         /// </summary>
 		[DllImport("winspool.drv", EntryPoint = "AddPrinter", SetLastError = true, CharSet = CharSet.Auto, ExactSpelling = false, CallingConvention = CallingConvention.StdCall)]
-		static extern int AddPrinter(string pName, UInt32 Level, ref PrinterInfo.PRINTER_INFO_2 pPrinter);
+		static extern IntPtr AddPrinter(string pName, UInt32 Level, ref PrinterInfo.PRINTER_INFO_2 pPrinter);
 
         /// <summary>
         /// Install driver.
@@ -174,6 +174,7 @@ namespace SyveTia.RasterizerHelper
                 // The result is ignored: ClosePrinter may occasionally return false
                 // although the handle is released.
                 ClosePrinter(mHprinter);
+                mHprinter = IntPtr.Zero;
             }
 		}
 
@@ -246,14 +247,14 @@ namespace SyveTia.RasterizerHelper
         /// <returns></returns>
         public static Printer AddPrinter(string serverName, PrinterInfo printerInfo)
         {
-            int hprinter = AddPrinter(serverName, 2, ref printerInfo.mPrinterInfo);
-            if (hprinter == 0)   // error
+            IntPtr hprinter = AddPrinter(serverName, 2, ref printerInfo.mPrinterInfo);
+            if (hprinter == IntPtr.Zero)   // error
             {
                 int nErr = Marshal.GetLastWin32Error();
                 PrinterErrors err = (PrinterErrors)nErr;
             }
         
-            return new Printer((IntPtr)hprinter);
+            return new Printer(hprinter);
         }
 
         #endregion AddPrinter

@@ -220,6 +220,7 @@ namespace SyveTia.RasterizerHelper
                     {
                         for ( ; e != null; e = e.InnerException )
                         {
+                            Console.Error.WriteLine(e.Message);
                         }
                     }
                 }
@@ -255,9 +256,9 @@ namespace SyveTia.RasterizerHelper
                     // Windows 7:
                     par.Arguments = @"printui.dll,PrintUIEntry /ia /m ""Xerox Phaser 6120 PS"" /u";
                 }
-                else if ( OSInfo.Version.Minor == 2 )
+                else if ( OSInfo.Version.Minor >= 2 )
                 {
-                    // Windows 8:
+                    // Windows 8 and later:
                     par.Arguments = @"printui.dll,PrintUIEntry /ia /m ""Microsoft PS Class Driver"" /u";
                 }
             }
@@ -266,7 +267,10 @@ namespace SyveTia.RasterizerHelper
                 // Future OS's...
                 par.Arguments = @"printui.dll,PrintUIEntry /ia /m ""Microsoft PS Class Driver"" /u";
             }
-            Process.Start(par).WaitForExit();
+            using (Process process = Process.Start(par))
+            {
+                process.WaitForExit();
+            }
         }
         #endregion
     }

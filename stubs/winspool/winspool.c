@@ -21,13 +21,11 @@
 #define ERROR_INVALID_PRINTER_NAME 1801
 #define ERROR_PRINTER_ALREADY_EXISTS 1802
 
-#pragma pack(push, 4)
 typedef struct {
     uint32_t cVersion;
     char *pName, *pEnvironment, *pDriverPath, *pDataFile, *pConfigFile, *pHelpFile,
          *pDependentFiles, *pMonitorName, *pDefaultDataType;
 } DRIVER_INFO_3;
-#pragma pack(pop)
 
 typedef struct {
     char *pServerName, *pPrinterName, *pShareName, *pPortName, *pDriverName, *pComment, *pLocation;
@@ -123,7 +121,7 @@ int DeletePrinterDriverA(const char *pName, const char *pEnvironment, const char
     return 1;
 }
 
-int AddPrinter(const char *pName, uint32_t level, PRINTER_INFO_2 *info)
+intptr_t AddPrinter(const char *pName, uint32_t level, PRINTER_INFO_2 *info)
 {
     char path[4096];
     FILE *record;
@@ -142,7 +140,7 @@ int AddPrinter(const char *pName, uint32_t level, PRINTER_INFO_2 *info)
     fprintf(record, "DriverName=%s\nPortName=%s\nPrintProcessor=%s\nDatatype=%s\n", info->pDriverName,
             text(info->pPortName), text(info->pPrintProcessor), text(info->pDatatype));
     fclose(record);
-    return (int)++next_handle;
+    return ++next_handle;
 }
 
 int OpenPrinter(const char *szPrinter, intptr_t *hPrinter, void *pd)
