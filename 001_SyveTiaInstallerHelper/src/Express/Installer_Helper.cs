@@ -376,7 +376,7 @@ namespace SyveTia.InstallerHelper.Express
 						{
 							if (syveTiaSubKey == null)
 							{
-								syveTiaKey.CreateSubKey("SyveTia");
+								syveTiaKey.CreateSubKey("SyveTia").Close();
 							}
 						}
 						using (RegistryKey machineKey = syveTiaKey.OpenSubKey("SyveTia", RegistryKeyPermissionCheck.ReadWriteSubTree))
@@ -395,7 +395,7 @@ namespace SyveTia.InstallerHelper.Express
 			{
 				bool htmlHelpWorkShopInstalled = false;
 
-				RegistryKey local_client = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+				using (RegistryKey local_client = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
 				using (RegistryKey sk1 = local_client.OpenSubKey(@"SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\HTML Help Workshop"))
 				{
 					object o = null;
@@ -412,7 +412,7 @@ namespace SyveTia.InstallerHelper.Express
 					Process RedstoneApplicationProcess = new Process();
 
 					RedstoneApplicationProcess.StartInfo.FileName = "htmlhelp.EXE";
-					string command = "\"/T:C:\\Program Files (x86)\\HTML Help Workshop\" /C /Q";
+					string command = "\"/T:" + Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "HTML Help Workshop") + "\" /C /Q";
 
 					RedstoneApplicationProcess.StartInfo.Arguments = command;
 
@@ -495,6 +495,12 @@ namespace SyveTia.InstallerHelper.Express
 					File.Delete(startMenuFilePath);
 				}
 
+				string readmeFilePath = Path.Combine(startMenuFolderPath, "Release Notes.lnk");
+				if (File.Exists(readmeFilePath))
+				{
+					File.Delete(readmeFilePath);
+				}
+
 				if (Directory.Exists(startMenuFolderPath) && (Directory.GetFiles(startMenuFolderPath, "*.lnk").Length == 0))
 				{
 					Directory.Delete(startMenuFolderPath, true);
@@ -502,7 +508,7 @@ namespace SyveTia.InstallerHelper.Express
 
 				if (Directory.GetDirectories(Path.Combine(startMenuFolderPath, "..")).Length == 0)
 				{
-					Directory.Delete(Path.Combine(startMenuFolderPath, ".."), true);
+					Directory.Delete(Path.Combine(startMenuFolderPath, ".."), false);
 				}
 			}
 			catch (Exception ex)
