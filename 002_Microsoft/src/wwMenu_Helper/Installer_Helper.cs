@@ -226,6 +226,7 @@ namespace wwMenu_Helper
             }
             catch (Exception ex)
             {
+                Exit(ExitCode.Error);
             }
         }
 
