@@ -35,17 +35,16 @@ namespace SyveTia.InstallerHelper.Express
 
 				if ((!String.IsNullOrEmpty(action)) && (!String.IsNullOrEmpty(installPath)))
 				{
-					string eePath = installPath;
 					bool quickLaunchCheck = (quickLaunchCheckString == "1");
 					bool desktopCheck = (desktopCheckString == "1");
 					bool silent = (silentString == "1");
 
 					switch (action)
 					{
-						case "install": Install(eePath, quickLaunchCheck, desktopCheck, silent); break;
-						case "commit": Commit(eePath, silent); break;
-						case "rollback": Rollback(eePath); break;
-						case "uninstall": Uninstall(eePath, quickLaunchCheck, desktopCheck); break;
+						case "install": Install(installPath, quickLaunchCheck, desktopCheck, silent); break;
+						case "commit": Commit(installPath, silent); break;
+						case "rollback": Rollback(installPath); break;
+						case "uninstall": Uninstall(installPath, quickLaunchCheck, desktopCheck); break;
 					}
 				}
 			}
@@ -106,7 +105,7 @@ namespace SyveTia.InstallerHelper.Express
 					File.WriteAllLines(tempFile, urlFile);
 					if (File.Exists(tempFile))
 					{
-						Process process = Process.Start(tempFile);
+						Process.Start(tempFile);
 					}
 					File.Delete(tempFile);
 				}
@@ -116,9 +115,9 @@ namespace SyveTia.InstallerHelper.Express
 
 		private static void SetPreferenceFalse(string name, string basePathToPrefFolder)
 		{
-			foreach (string name2 in RedstoneApplication.PREVIOUS_VERSION_DIRECTORY_NAMES)
+			foreach (string versionDirectoryName in RedstoneApplication.PREVIOUS_VERSION_DIRECTORY_NAMES)
 			{
-				string fileLocation = Path.Combine(basePathToPrefFolder, name2, "Preferences.xml");
+				string fileLocation = Path.Combine(basePathToPrefFolder, versionDirectoryName, "Preferences.xml");
 				if (fileLocation != "" && File.Exists(fileLocation))
 				{
 					string[] preferences = File.ReadAllLines(fileLocation);
@@ -126,8 +125,7 @@ namespace SyveTia.InstallerHelper.Express
 					{
 						if (preferences[i].Contains(name))
 						{
-							string replace = preferences[i].Replace("True", "False");
-							preferences[i] = replace;
+							preferences[i] = preferences[i].Replace("True", "False");
 							break;
 						}
 					}
@@ -140,7 +138,7 @@ namespace SyveTia.InstallerHelper.Express
 		private static string GetPreference(string name, string basePathToPrefFolder)
 		{
 			string fileLocation = Path.Combine(basePathToPrefFolder, "Preferences.xml");
-			string tempFile = null;
+			string value = null;
 			if (fileLocation != "" && File.Exists(fileLocation))
 			{
 				using (var fileStream = new FileStream(fileLocation, FileMode.Open, FileAccess.Read, FileShare.Read))
@@ -156,12 +154,12 @@ namespace SyveTia.InstallerHelper.Express
 							xtr.ReadToNextSibling("property");
 						}
 
-						tempFile = xtr.ReadElementContentAsString();
+						value = xtr.ReadElementContentAsString();
 						xtr.Close();
 					}
 				}
 			}
-			return tempFile;
+			return value;
 		}
 		
 		private static void Rollback(string installPath)
@@ -318,7 +316,6 @@ namespace SyveTia.InstallerHelper.Express
 				if ((desktopCheck) && (File.Exists(executablePath)))
 				{
 					string desktopFilePath = String.Empty;
-					string desktopFolderPath = String.Empty;
 					string allApplicationFolderPath = Environment.ExpandEnvironmentVariables("%ALLUSERSPROFILE%");
 					string desktopFolderName = Path.GetFileName(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
 					desktopFilePath = Path.Combine(Path.Combine(allApplicationFolderPath, desktopFolderName), Installer_Helper.GlobalApplicationShortcutName);
@@ -368,18 +365,18 @@ namespace SyveTia.InstallerHelper.Express
 			if (string.IsNullOrEmpty(machineID))
 			{
 				machineID = SystemUtil.GenerateID();
-				using (RegistryKey syveTiaKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE", RegistryKeyPermissionCheck.ReadWriteSubTree))
+				using (RegistryKey softwareKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE", RegistryKeyPermissionCheck.ReadWriteSubTree))
 				{
-					if (syveTiaKey != null)
+					if (softwareKey != null)
 					{
-						using (RegistryKey syveTiaSubKey = syveTiaKey.OpenSubKey("SyveTia"))
+						using (RegistryKey syveTiaKey = softwareKey.OpenSubKey("SyveTia"))
 						{
-							if (syveTiaSubKey == null)
+							if (syveTiaKey == null)
 							{
-								syveTiaKey.CreateSubKey("SyveTia").Close();
+								softwareKey.CreateSubKey("SyveTia").Close();
 							}
 						}
-						using (RegistryKey machineKey = syveTiaKey.OpenSubKey("SyveTia", RegistryKeyPermissionCheck.ReadWriteSubTree))
+						using (RegistryKey machineKey = softwareKey.OpenSubKey("SyveTia", RegistryKeyPermissionCheck.ReadWriteSubTree))
 						{
 							machineKey.SetValue("MachineID", machineID);
 						}
@@ -389,36 +386,36 @@ namespace SyveTia.InstallerHelper.Express
 		}
 
 
-		private static void InstallHTMLHelpWorkshop(string exePath, bool silent)
+		private static void InstallHTMLHelpWorkshop(string htmlHelpDirectoryPath, bool silent)
 		{
 			try
 			{
 				bool htmlHelpWorkShopInstalled = false;
 
-				using (RegistryKey local_client = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
-				using (RegistryKey sk1 = local_client.OpenSubKey(@"SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\HTML Help Workshop"))
+				using (RegistryKey localMachineKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+				using (RegistryKey uninstallKey = localMachineKey.OpenSubKey(@"SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\HTML Help Workshop"))
 				{
-					object o = null;
-					if (sk1 != null)
+					object uninstallString = null;
+					if (uninstallKey != null)
 					{
-						o = sk1.GetValue("UninstallString");
+						uninstallString = uninstallKey.GetValue("UninstallString");
 					}
 
-					htmlHelpWorkShopInstalled = o != null;
+					htmlHelpWorkShopInstalled = uninstallString != null;
 				}
 
 				if (!htmlHelpWorkShopInstalled)
 				{
-					Process RedstoneApplicationProcess = new Process();
+					Process htmlHelpProcess = new Process();
 
-					RedstoneApplicationProcess.StartInfo.FileName = "htmlhelp.EXE";
+					htmlHelpProcess.StartInfo.FileName = "htmlhelp.EXE";
 					string command = "\"/T:" + Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "HTML Help Workshop") + "\" /C /Q";
 
-					RedstoneApplicationProcess.StartInfo.Arguments = command;
+					htmlHelpProcess.StartInfo.Arguments = command;
 
-					RedstoneApplicationProcess.StartInfo.WorkingDirectory = exePath ;
-					RedstoneApplicationProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-					RedstoneApplicationProcess.Start();
+					htmlHelpProcess.StartInfo.WorkingDirectory = htmlHelpDirectoryPath;
+					htmlHelpProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+					htmlHelpProcess.Start();
 
 
 					// Give some time for htmlhelp.exe to start and create its main window.
@@ -427,7 +424,7 @@ namespace SyveTia.InstallerHelper.Express
 					{
 						try
 						{
-							handle = RedstoneApplicationProcess.MainWindowHandle;
+							handle = htmlHelpProcess.MainWindowHandle;
 						}
 						catch { }
 
@@ -440,7 +437,7 @@ namespace SyveTia.InstallerHelper.Express
 						// Bring this window to the foreground and make it active.
 						User32.SetForegroundWindow(handle);
 					}
-					RedstoneApplicationProcess.WaitForExit();
+					htmlHelpProcess.WaitForExit();
 				}
 			}
 			catch { }
