@@ -37,15 +37,14 @@ namespace wwMenu_Helper
 
                     if ((!string.IsNullOrEmpty(action)) && (!string.IsNullOrEmpty(installPath)))
                     {
-                        string installPathLocal = installPath;
-                        bool ePubInstallLocal   = string.Equals(ePubInstallArg, "1");
+                        bool ePubInstall        = string.Equals(ePubInstallArg, "1");
                         bool installMenu        = string.Equals(installMenuArg, "1");
 
                         switch (action)
                         {
-                            case "install":     Install(installPathLocal, ePubInstallLocal, installMenu);   break;
-                            case "rollback":    Rollback(installPathLocal);                                 break;
-                            case "uninstall":   Uninstall(installPathLocal);                                break;
+                            case "install":     Install(installPath, ePubInstall, installMenu);   break;
+                            case "rollback":    Rollback(installPath);                            break;
+                            case "uninstall":   Uninstall(installPath);                           break;
                         }
 
                         code = ExitCode.Success;
@@ -66,12 +65,12 @@ namespace wwMenu_Helper
 
             if (((ePubInstall && installMenu) || (!ePubInstall)))
             {
-                if ((!wwMenuHelp_ProcessRunning("WINWORD")) || OpenWordSessionCheck(true) == DialogResult.OK)
+                if ((!IsProcessRunning("WINWORD")) || OpenWordSessionCheck(true) == DialogResult.OK)
                 {
                     string wwMenuSourceFile         = Path.Combine(installApplicationDirectoryPath, GlobalApplicationFileName);
                     string wwMenuDestinationFile    = string.Empty;
 
-                    if (!(wwMenuHelp_ProcessRunning("WINWORD")))
+                    if (!(IsProcessRunning("WINWORD")))
                     {
                         string wordStartupDirectoryPath = WordGlobalStartupPath();
 
@@ -118,7 +117,7 @@ namespace wwMenu_Helper
 
             RemoveManifestFiles(installApplicationDirectoryPath);
 
-            if (!wwMenuHelp_ProcessRunning("WINWORD") || OpenWordSessionCheck(false) == DialogResult.OK)
+            if (!IsProcessRunning("WINWORD") || OpenWordSessionCheck(false) == DialogResult.OK)
             {
                 string wordStartupDirectoryPath = WordGlobalStartupPath();
 
@@ -188,13 +187,11 @@ namespace wwMenu_Helper
             return argParameter;
         }
 
-        private static bool wwMenuHelp_ProcessRunning(string processName)
+        private static bool IsProcessRunning(string processName)
         {
-            bool processRunning = false;
-
             Process[] processes = Process.GetProcessesByName(processName);
 
-            processRunning = (processes.Length > 0) ? true : false;
+            bool processRunning = processes.Length > 0;
 
             for (int index = 0; index < processes.Length; index++)
             {
@@ -219,7 +216,7 @@ namespace wwMenu_Helper
                  * is run. The fact that the menu installer was run while Word is running could
                  * cause odd behaviour.
                  */
-                if ((File.Exists(wwMenuSourceFile)) && (!wwMenuHelp_ProcessRunning("WINWORD")))
+                if ((File.Exists(wwMenuSourceFile)) && (!IsProcessRunning("WINWORD")))
                 {
                     File.Copy(wwMenuSourceFile, wwMenuDestinationFile, true);
                 }
@@ -246,25 +243,25 @@ namespace wwMenu_Helper
 
                 wordApp.Quit(ref save, ref save, ref save);
 
-                while (wwMenuHelp_ProcessRunning("WINWORD"))
+                while (IsProcessRunning("WINWORD"))
                 {
-                    System.Threading.Thread.Sleep(100);
+                    Thread.Sleep(100);
                 }
             }
             catch(Exception ex)
             {
-            };
+            }
             
             return startupDirectoryPath;
         }
 
-        private static void RemoveLegacyMenuFiles(string paramStartupDirectoryPath)
+        private static void RemoveLegacyMenuFiles(string startupDirectoryPath)
         {
             try
             {
-                if (Directory.Exists(paramStartupDirectoryPath))
+                if (Directory.Exists(startupDirectoryPath))
                 {
-                    foreach (string filePath in Directory.GetFiles(paramStartupDirectoryPath))       // Enumerate legacy files.
+                    foreach (string filePath in Directory.GetFiles(startupDirectoryPath))       // Enumerate legacy files.
                     {
                         //
                         // Remove legacy Word start up files. Use a case insensitive compare because
@@ -273,7 +270,7 @@ namespace wwMenu_Helper
 
                         string fileRemovePath = string.Empty;
 
-                        if (string.Compare(Path.GetFileName(filePath), "transit.dotm", true) == 0)
+                        if (string.Compare(Path.GetFileName(filePath), GlobalApplicationFileName, true) == 0)
                         {
                             fileRemovePath = filePath;
                         }
@@ -322,7 +319,7 @@ namespace wwMenu_Helper
 
         private static DialogResult OpenWordSessionCheck(bool install)
         {
-            DialogResult okSelected = DialogResult.Cancel; 
+            DialogResult dialogResult = DialogResult.Cancel; 
 
             try
             {
@@ -390,7 +387,7 @@ namespace wwMenu_Helper
                     dialogForm.Controls.Add(cancelButton);
                     dialogForm.Controls.Add(confirmButton);
 
-                    while (wwMenuHelp_ProcessRunning("WINWORD"))
+                    while (IsProcessRunning("WINWORD"))
                     {
                         dialogForm.BringToFront();
                         dialogForm.Focus();
@@ -402,14 +399,14 @@ namespace wwMenu_Helper
                         }
                     }
 
-                    okSelected = dialogForm.DialogResult;
+                    dialogResult = dialogForm.DialogResult;
                 }
             }
             catch (Exception ex)
             {
             }
 
-            return okSelected;
+            return dialogResult;
         }
 
         private static void cancel_Click(object sender, EventArgs e)
@@ -460,9 +457,9 @@ namespace wwMenu_Helper
         private static void RemoveDirectories(string installPath)
         {
             string installApplicationDirectoryPath = Path.Combine(installPath, GlobalApplicationDirectoryName);
-            string installApplicationHelpDirecctoryPath = Path.Combine(installApplicationDirectoryPath, "Help");
+            string installApplicationHelpDirectoryPath = Path.Combine(installApplicationDirectoryPath, "Help");
 
-            RemoveDirectory(installApplicationHelpDirecctoryPath);
+            RemoveDirectory(installApplicationHelpDirectoryPath);
         }
         private static void RemoveDirectory(string directoryPath)
         {
