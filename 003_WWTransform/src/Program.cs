@@ -10,7 +10,6 @@ using SyveTia.Common;
 using SyveTia.Common.Xml.Resolver;
 using SyveTia.Common.Xsl.Extension;
 using SyveTia.Imaging.Xsl.Extension;
-using System.Net.NetworkInformation;
 
 
 namespace WWTransform
@@ -36,7 +35,7 @@ namespace WWTransform
         /// <summary>
         /// Print usage message
         /// </summary>
-        private static void printUsageMessasge()
+        private static void printUsageMessage()
         {
             Console.WriteLine("Usage:" +
                               "\r\n\twwtransform.exe <transform-path> <xml-path> <output-path> <original-document-path>");
@@ -135,7 +134,7 @@ namespace WWTransform
                 catch (Exception e)
                 {
                     // Print out errors to console error stream
-                    printUsageMessasge();
+                    printUsageMessage();
                     while (e != null)
                     {
                         Console.Error.WriteLine(e.Message);
@@ -147,7 +146,7 @@ namespace WWTransform
             }
             else
             {
-                printUsageMessasge();
+                printUsageMessage();
                 System.Environment.Exit((int)ExitCodes.EXIT_NOT_ENOUGH_ARGS);
             }
         }
