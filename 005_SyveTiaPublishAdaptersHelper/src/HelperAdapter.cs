@@ -97,8 +97,6 @@ namespace SyveTia.Publish.Adapters.Helper {
         evaluationDocument = new XPathDocument( reader );
       }
 
-      bool runIfEvaluationOnly = evaluationOnly;
-
       argumentList.AddExtensionObject( Tools.Xsl.Extension.AdapterConfiguration.NameSpace, new Tools.Xsl.Extension.AdapterConfiguration( Configuration ) );
       argumentList.AddExtensionObject( Progress.NameSpace, progressExtension );
       argumentList.AddExtensionObject( Common.Xsl.Extension.Log.NameSpace, new Common.Xsl.Extension.Log() );
@@ -114,16 +112,14 @@ namespace SyveTia.Publish.Adapters.Helper {
       argumentList.AddExtensionObject( Environment.NameSpace, new Environment() );
       argumentList.AddExtensionObject( ZipExtension.NameSpace, new ZipExtension() );
       argumentList.AddExtensionObject( StageInfo.NameSpace, new StageInfo() );
-      argumentList.AddExtensionObject( Imaging.Xsl.Extension.Imaging.NameSpace, new Imaging.Xsl.Extension.Imaging( evaluationDocument, runIfEvaluationOnly ) );
+      argumentList.AddExtensionObject( Imaging.Xsl.Extension.Imaging.NameSpace, new Imaging.Xsl.Extension.Imaging( evaluationDocument, evaluationOnly ) );
     }
 
     // Called just before the adapter flushes it's Unique IDs and locks the document.
     // This allows the adapter to compare the existing UIDs to previous Unique IDs exposed
     // by other files.
     public bool CheckForUniqueId( string filename, string uniqueID ) {
-      bool returnVal = false;
-
-      return returnVal;
+      return false;
     }
 
 
@@ -162,7 +158,7 @@ namespace SyveTia.Publish.Adapters.Helper {
 
     // Handle when an xsl:message element is reached
     private void Transform_XsltMessageEncountered( object sender, XsltMessageEncounteredEventArgs messageEvent ) {
-      Common.Logging.Log.User.Warn( messageEvent.Message );
+      Log.User.Warn( messageEvent.Message );
     }
 
     // Called when newly constructed, this will load the configuration into the adapter
@@ -303,7 +299,7 @@ namespace SyveTia.Publish.Adapters.Helper {
       }
 
       if( !success ) {
-        Log.User.Warn( $"PDF not created." );
+        Log.User.Warn( "PDF not created." );
       }
 
       return success;
@@ -338,7 +334,6 @@ namespace SyveTia.Publish.Adapters.Helper {
             if( LongPathIO.FileExists( image ) ) {
               var imageUri = new Uri( image );
               var imageInfo = new ImageInfo( image );
-              var foPath = new Uri( "wwhelpers:apache-fop-2.0/fop.cmd" );
 
               String filePath = uriExtension.AsFilePath( "wwhelper:apache-fop-2.0/fop.cmd" );
 
@@ -423,7 +418,7 @@ namespace SyveTia.Publish.Adapters.Helper {
       }
 
       if( pageCount == 0 ) {
-        Log.User.Warn( $"PDF postscript not created." );
+        Log.User.Warn( "PDF postscript not created." );
       }
 
       return pageCount;
@@ -513,64 +508,56 @@ namespace SyveTia.Publish.Adapters.Helper {
           var paragraphStylesArray = (Newtonsoft.Json.Linq.JArray)helperResult["params"]["paragraphStyles"];
           if( paragraphStylesArray != null ) {
             foreach( var style in paragraphStylesArray ) {
-              var StyleString = (string)style;
-              paragraphStyles[StyleString] = "";
+              paragraphStyles[(string)style] = "";
             }
           }
 
           var characterStylesArray = (Newtonsoft.Json.Linq.JArray)helperResult["params"]["characterStyles"];
           if( characterStylesArray != null ) {
             foreach( var style in characterStylesArray ) {
-              var StyleString = (string)style;
-              characterStyles[StyleString] = "";
+              characterStyles[(string)style] = "";
             }
           }
 
           var tableStylesArray = (Newtonsoft.Json.Linq.JArray)helperResult["params"]["tableStyles"];
           if( tableStylesArray != null ) {
             foreach( var style in tableStylesArray ) {
-              var StyleString = (string)style;
-              tableStyles[StyleString] = "";
+              tableStyles[(string)style] = "";
             }
           }
 
           var markerTypesArray = (Newtonsoft.Json.Linq.JArray)helperResult["params"]["markerTypes"];
           if( markerTypesArray != null ) {
             foreach( var style in markerTypesArray ) {
-              var StyleString = (string)style;
-              markerTypes[StyleString] = "";
+              markerTypes[(string)style] = "";
             }
           }
 
           var graphicStylesArray = (Newtonsoft.Json.Linq.JArray)helperResult["params"]["graphicStyles"];
           if( graphicStylesArray != null ) {
             foreach( var style in graphicStylesArray ) {
-              var StyleString = (string)style;
-              graphicStyles[StyleString] = "";
+              graphicStyles[(string)style] = "";
             }
           }
 
           var pageStylesArray = (Newtonsoft.Json.Linq.JArray)helperResult["params"]["pageStyles"];
           if( pageStylesArray != null ) {
             foreach( var style in pageStylesArray ) {
-              var StyleString = (string)style;
-              pageStyles[StyleString] = "";
+              pageStyles[(string)style] = "";
             }
           }
 
           var conditionsArray = (Newtonsoft.Json.Linq.JArray)helperResult["params"]["conditions"];
           if( conditionsArray != null ) {
             foreach( var condition in conditionsArray ) {
-              var ConditionString = (string)condition;
-              conditions[ConditionString] = "visible";
+              conditions[(string)condition] = "visible";
             }
           }
 
           var variablesArray = (Newtonsoft.Json.Linq.JArray)helperResult["params"]["variables"];
           if( variablesArray != null ) {
             foreach( var variable in variablesArray ) {
-              var VariableString = (string)variable;
-              variables[VariableString] = "";
+              variables[(string)variable] = "";
             }
           }
         }
@@ -790,16 +777,12 @@ namespace SyveTia.Publish.Adapters.Helper {
 
     // outfits an xsl transform with our settings
     private XslCompiledTransform MakeLoadedTransform( string path ) {
-      XslCompiledTransform result = null;
-
       using( var reader = MakeXslReader( path ) ) {
         var xsltSettings = new XsltSettings( true, true );
         var transform = new XslCompiledTransform( smDebugXSLTransforms );
         transform.Load( reader, xsltSettings, mResolver );
-        result = transform;
+        return transform;
       }
-
-      return result;
     }
 
     // navigate to a discussion

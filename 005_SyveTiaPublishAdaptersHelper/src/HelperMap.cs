@@ -21,24 +21,24 @@ namespace SyveTia.Publish.Adapters.Helper
 
         void FillInInfo(JObject map, string directoryUriAsString)
         {
-            HelperMapInfo lHelperService = new HelperMapInfo(mAdapter, directoryUriAsString, map);
-            if (lHelperService.Valid)
+            HelperMapInfo lHelperMapInfo = new HelperMapInfo(mAdapter, directoryUriAsString, map);
+            if (lHelperMapInfo.Valid)
             {
-                if (!mMap.ContainsKey(lHelperService.Extension))
+                if (!mMap.ContainsKey(lHelperMapInfo.Extension))
                 {
-                    mMap.Add(lHelperService.Extension, lHelperService);
+                    mMap.Add(lHelperMapInfo.Extension, lHelperMapInfo);
                 }
                 else
                 {
-                    HelperMapInfo lExistingHelper = mMap[lHelperService.Extension];
+                    HelperMapInfo lExistingHelper = mMap[lHelperMapInfo.Extension];
 
                     //There are two adapters that try to register a helper for the same extension,
                     //warn the user.
-                    if (string.Compare(lHelperService.DirectoryUriAsString,
+                    if (string.Compare(lHelperMapInfo.DirectoryUriAsString,
                         lExistingHelper.DirectoryUriAsString,
                         StringComparison.OrdinalIgnoreCase) != 0)
                         Log.User.Warn(string.Format("Two or more helpers have tried to register this extension: {0}",
-                            lHelperService.Extension));
+                            lHelperMapInfo.Extension));
                 }
             }
         }

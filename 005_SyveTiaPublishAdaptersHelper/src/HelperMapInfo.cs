@@ -77,9 +77,9 @@ namespace SyveTia.Publish.Adapters.Helper
         /// <param name="map">The JSON map object</param>
         private void LoadMap(JObject map)
         {
-            mCmd = map["cmd"] != null ? (string)map["cmd"] : null;
-            mExtension = map["extension"] != null ? (string)map["extension"] : null;
-            mGraphics = map["graphics"] != null ? (string)map["graphics"] : null;
+            mCmd = (string)map["cmd"];
+            mExtension = (string)map["extension"];
+            mGraphics = (string)map["graphics"];
         }
 
         private HelperAdapter mAdapter;

@@ -22,11 +22,11 @@ namespace SyveTia.Publish.Adapters.Helper
             foreach (string lCatalogPath in pHelperAdapter.GetScriptEntryPaths(new string[] { "catalog.xml" }))
             {
                 if (LongPathIO.FileExists(lCatalogPath))
-                    _fReadCatalog(lCatalogPath);
+                    ReadCatalog(lCatalogPath);
             }
         }
 
-        private void _fReadCatalog(string pPath)
+        private void ReadCatalog(string pPath)
         {
             XmlReaderSettings lSettings = new XmlReaderSettings();
 
